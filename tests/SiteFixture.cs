@@ -1,0 +1,61 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using EvreTix.Common;
+
+/// <summary>用 start 脚本在 127.0.0.1:18080 启动站点，数据库是临时文件，不动站点自带的数据库</summary>
+public class SiteFixture : IDisposable
+{
+    private const string TestData = @"
+INSERT INTO ZL_User (UserID, UserName, GroupID, State, Email) VALUES (1, 'zhang', 1, 2, '坏词@example.com'), (2, 'li', 1, 0, NULL);
+INSERT INTO ZL_Sensitivity (Keyname) VALUES ('坏词');
+INSERT INTO ZL_Node (NodeID, NodeName, PurviewType) VALUES (2, '会员栏目', 1);
+INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Content, Inputer, Status) VALUES
+ (1, 1, 1, '长文', '<p>' || replace(hex(zeroblob(250)), '0', '甲') || '</p><p>乙乙乙</p>', 'zhang', 99),
+ (2, 1, 1, '已删除', '', 'zhang', -2), (3, 1, 1, '待审核', '', 'zhang', 0), (4, 1, 1, '退档', '', 'zhang', -1),
+ (5, 2, 1, '会员可见', '', 'zhang', 99);
+WITH RECURSIVE n(x) AS (SELECT 11 UNION ALL SELECT x + 1 FROM n WHERE x < 21)
+INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Inputer, Status) SELECT x, 1, 1, '信息' || x, 'zhang', 99 FROM n;";
+
+    private readonly Process site;
+    private readonly string db = Path.Combine(Path.GetTempPath(), "space-test-" + Guid.NewGuid().ToString("N") + ".db");
+
+    public SiteFixture()
+    {
+        string root = AppDomain.CurrentDomain.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "start")))
+            root = Path.GetDirectoryName(root.TrimEnd('/'));
+        Environment.SetEnvironmentVariable("SPACE_DB", db);
+        Environment.SetEnvironmentVariable("PORT", "18080");
+        site = Process.Start(new ProcessStartInfo(Path.Combine(root, "start")) { UseShellExecute = false });
+        for (int i = 0; ; i++)
+        {
+            try
+            {
+                Get("Space/Default.aspx");
+                break;
+            }
+            catch (WebException) when (i < 120)
+            {
+                Thread.Sleep(500);
+            }
+        }
+        SqlHelper.ExecuteNonQuery(TestData);
+    }
+
+    public string Get(string path)
+    {
+        using (WebClient client = new WebClient { Encoding = Encoding.UTF8 })
+            return client.DownloadString("http://127.0.0.1:18080/" + path);
+    }
+
+    public void Dispose()
+    {
+        Process.Start("kill", site.Id.ToString()).WaitForExit();
+        site.WaitForExit();
+        File.Delete(db);
+    }
+}
