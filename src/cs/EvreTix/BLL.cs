@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using System.Web;
 using EvreTix.Common;
 using EvreTix.Model;
@@ -25,6 +27,14 @@ namespace EvreTix.BLL
         public bool CheckLogin()
         {
             return GetLogin().UserID > 0;
+        }
+
+        /// <summary>用户名与密码是否相符（库中存密码的 MD5）</summary>
+        public bool CheckPassword(string userName, string userPwd)
+        {
+            DataTable dt = SqlHelper.ExecuteTable("SELECT UserPwd FROM ZL_User WHERE UserName=?", userName);
+            string md5 = BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(userPwd))).Replace("-", "");
+            return dt.Rows.Count > 0 && md5.Equals(dt.Rows[0][0].ToString(), StringComparison.OrdinalIgnoreCase);
         }
     }
 
