@@ -18,7 +18,14 @@ INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Content, Inputer,
  (2, 1, 1, '已删除', '', 'zhang', -2), (3, 1, 1, '待审核', '', 'zhang', 0), (4, 1, 1, '退档', '', 'zhang', -1),
  (5, 2, 1, '会员可见', '', 'zhang', 99);
 WITH RECURSIVE n(x) AS (SELECT 11 UNION ALL SELECT x + 1 FROM n WHERE x < 21)
-INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Inputer, Status) SELECT x, 1, 1, '信息' || x, 'zhang', 99 FROM n;";
+INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Inputer, Status) SELECT x, 1, 1, '信息' || x, 'zhang', 99 FROM n;
+INSERT INTO ZL_User (UserID, UserName, UserPwd, GroupID, State) VALUES
+ (3, 'wang', 'E10ADC3949BA59ABBE56E057F20F883E', 2, 2), (4, 'zhao', 'E10ADC3949BA59ABBE56E057F20F883E', 3, 2);
+INSERT INTO ZL_UserShopClass (id, Classname, UserName) VALUES (1, '新闻', 'wang'), (2, '产品', 'wang'), (3, '图片', 'zhao');
+INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Inputer, Status, ShopClassID, IsCreate, HtmlLink) VALUES
+ (31, 1, 1, '王一', 'wang', 99, 1, 1, '/html/31.html'), (32, 1, 1, '王二', 'wang', 0, 1, 0, NULL), (33, 1, 1, '王三', 'wang', -1, 2, 0, NULL),
+ (34, 1, 1, '王四', 'wang', 99, 0, 0, NULL), (35, 1, 1, '王五', 'wang', 0, 0, 0, NULL), (36, 2, 1, '别的栏目', 'wang', 0, 0, 0, NULL),
+ (41, 1, 1, '赵一', 'zhao', 0, 0, 0, NULL), (42, 1, 1, '赵二', 'zhao', 0, 0, 0, NULL);";
 
     private readonly Process site;
     private readonly string db = Path.Combine(Path.GetTempPath(), "space-test-" + Guid.NewGuid().ToString("N") + ".db");

@@ -2,7 +2,7 @@ using System.Linq;
 using EvreTix.BLL;
 using Xunit;
 
-public class SpaceTests : IClassFixture<SiteFixture>
+public partial class SpaceTests : IClassFixture<SiteFixture>
 {
     private readonly SiteFixture site;
 
