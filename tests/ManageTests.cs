@@ -10,6 +10,7 @@ using Xunit;
 public partial class SpaceTests
 {
     private const string Manage = "Space/SpaceManage.aspx";
+    private const string LoginPage = "User/login.aspx?ReturnUrl=%2fSpace%2fSpaceManage.aspx";
 
     /// <summary>带 Cookie 的浏览器：不自动跳转，回发时带上页面自己的隐藏字段和文本框</summary>
     private class Browser
@@ -20,7 +21,7 @@ public partial class SpaceTests
 
         public string Open(string path, string form = null)
         {
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:18080/" + path);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(SiteFixture.Url + path);
             request.CookieContainer = cookies;
             request.AllowAutoRedirect = false;
             if (form != null)
@@ -49,11 +50,15 @@ public partial class SpaceTests
 
         public Browser Login(string userName, string password = "123456")
         {
-            const string login = "User/login.aspx?ReturnUrl=%2fSpace%2fSpaceManage.aspx";
-            Open(login);
-            PostBack(login, "TxtUserName=" + userName, "TxtPassword=" + password, "BtnLogin=登录");
+            Open(LoginPage);
+            PostBack(LoginPage, "TxtUserName=" + userName, "TxtPassword=" + password, "BtnLogin=登录");
             return this;
         }
+    }
+
+    private static string ItemColumn(int generalId, string column)
+    {
+        return SqlHelper.ExecuteTable("SELECT " + column + " FROM ZL_CommonModel WHERE GeneralID=?", generalId).Rows[0][0].ToString();
     }
 
     private static string Rows(string html)
@@ -66,7 +71,7 @@ public partial class SpaceTests
     {
         Browser browser = new Browser();
         browser.Open(Manage);
-        Assert.Equal("/User/login.aspx?ReturnUrl=%2fSpace%2fSpaceManage.aspx", browser.Location);
+        Assert.Equal("/" + LoginPage, browser.Location);
         Assert.Contains("用户名或密码错误！", browser.Login("wang", "654321").Page);
         browser.Login("wang");
         Assert.Equal("/Space/SpaceManage.aspx", browser.Location);
@@ -122,8 +127,8 @@ public partial class SpaceTests
         browser.Open(Manage);
         Assert.Contains("<script>alert('请选择分类！')</script>", browser.PostBack(Manage, "Egv$ctl02$chkSel=on", "DropDownList1=", "Button1=移动到分类"));
         browser.PostBack(Manage, "Egv$ctl02$chkSel=on", "DropDownList1=3", "Button1=移动到分类");
-        Assert.Equal("3", SqlHelper.ExecuteTable("SELECT ShopClassID FROM ZL_CommonModel WHERE GeneralID=42").Rows[0][0].ToString());
-        Assert.Equal("0", SqlHelper.ExecuteTable("SELECT ShopClassID FROM ZL_CommonModel WHERE GeneralID=41").Rows[0][0].ToString());
+        Assert.Equal("3", ItemColumn(42, "ShopClassID"));
+        Assert.Equal("0", ItemColumn(41, "ShopClassID"));
     }
 
     [Fact]
@@ -133,12 +138,12 @@ public partial class SpaceTests
         browser.Open(Manage);
         string page = browser.Page;
         Assert.Contains("您的权限不能在此节点删除内容!", browser.PostBack(Manage, "__EVENTTARGET=Egv$ctl03$LnkDel"));
-        Assert.Equal("0", SqlHelper.ExecuteTable("SELECT Status FROM ZL_CommonModel WHERE GeneralID=41").Rows[0][0].ToString());
+        Assert.Equal("0", ItemColumn(41, "Status"));
 
         SqlHelper.ExecuteNonQuery("INSERT INTO ZL_NodePermission (NodeID, GroupID, [Delete]) VALUES (1, 3, 1)");
         browser.Page = page;
         Assert.Contains("<td>41</td><td><a href=\"/Content.aspx?ItemID=41\" target=\"_blank\">赵一</a></td><td>回收站</td>", browser.PostBack(Manage, "__EVENTTARGET=Egv$ctl03$LnkDel"));
-        Assert.Equal("-2", SqlHelper.ExecuteTable("SELECT Status FROM ZL_CommonModel WHERE GeneralID=41").Rows[0][0].ToString());
+        Assert.Equal("-2", ItemColumn(41, "Status"));
         Assert.Contains("赵一", SqlHelper.ExecuteTable("SELECT Message FROM ZL_Log WHERE UserName='zhao' AND PostString='ID:41'").Rows[0][0].ToString());
     }
 

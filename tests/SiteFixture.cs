@@ -27,6 +27,8 @@ INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Inputer, Status, 
  (34, 1, 1, '王四', 'wang', 99, 0, 0, NULL), (35, 1, 1, '王五', 'wang', 0, 0, 0, NULL), (36, 2, 1, '别的栏目', 'wang', 0, 0, 0, NULL),
  (41, 1, 1, '赵一', 'zhao', 0, 0, 0, NULL), (42, 1, 1, '赵二', 'zhao', 0, 0, 0, NULL);";
 
+    public const string Url = "http://127.0.0.1:18080/";
+
     private readonly Process site;
     private readonly string db = Path.Combine(Path.GetTempPath(), "space-test-" + Guid.NewGuid().ToString("N") + ".db");
 
@@ -56,7 +58,7 @@ INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Inputer, Status, 
     public string Get(string path)
     {
         using (WebClient client = new WebClient { Encoding = Encoding.UTF8 })
-            return client.DownloadString("http://127.0.0.1:18080/" + path);
+            return client.DownloadString(Url + path);
     }
 
     public void Dispose()

@@ -17,11 +17,16 @@ namespace EvreTix.BLL
             return SqlHelper.GetModel<M_UserInfo>("SELECT * FROM ZL_User WHERE UserID=?", userId);
         }
 
+        public M_UserInfo GetUserByName(string userName)
+        {
+            return SqlHelper.GetModel<M_UserInfo>("SELECT * FROM ZL_User WHERE UserName=?", userName);
+        }
+
         /// <summary>当前登录的会员（Forms 验证），未登录时返回空模型</summary>
         public M_UserInfo GetLogin()
         {
             HttpContext context = HttpContext.Current;
-            return SqlHelper.GetModel<M_UserInfo>("SELECT * FROM ZL_User WHERE UserName=?", context.Request.IsAuthenticated ? context.User.Identity.Name : "");
+            return GetUserByName(context.Request.IsAuthenticated ? context.User.Identity.Name : "");
         }
 
         public bool CheckLogin()
@@ -32,9 +37,8 @@ namespace EvreTix.BLL
         /// <summary>用户名与密码是否相符（库中存密码的 MD5）</summary>
         public bool CheckPassword(string userName, string userPwd)
         {
-            DataTable dt = SqlHelper.ExecuteTable("SELECT UserPwd FROM ZL_User WHERE UserName=?", userName);
             string md5 = BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(userPwd))).Replace("-", "");
-            return dt.Rows.Count > 0 && md5.Equals(dt.Rows[0][0].ToString(), StringComparison.OrdinalIgnoreCase);
+            return md5.Equals(GetUserByName(userName).UserPwd, StringComparison.OrdinalIgnoreCase);
         }
     }
 

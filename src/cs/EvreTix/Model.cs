@@ -7,6 +7,8 @@ namespace EvreTix.Model
     {
         public int UserID { get; set; }
         public string UserName { get; set; }
+        /// <summary>密码的 MD5</summary>
+        public string UserPwd { get; set; }
         public int GroupID { get; set; }
         /// <summary>状态：2 为通过认证的商业会员</summary>
         public int State { get; set; }
