@@ -17,6 +17,7 @@ INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Content, Inputer,
  (1, 1, 1, '长文', '<p>' || replace(hex(zeroblob(250)), '0', '甲') || '</p><p>乙乙乙</p>', 'zhang', 99),
  (2, 1, 1, '已删除', '', 'zhang', -2), (3, 1, 1, '待审核', '', 'zhang', 0), (4, 1, 1, '退档', '', 'zhang', -1),
  (5, 2, 1, '会员可见', '', 'zhang', 99);
+INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Content, Inputer, Status, Template) VALUES (6, 1, 1, '分页符', '一[PageCode/]二', 'li', 99, '/Content/PageCode-test.html');
 WITH RECURSIVE n(x) AS (SELECT 11 UNION ALL SELECT x + 1 FROM n WHERE x < 21)
 INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Inputer, Status) SELECT x, 1, 1, '信息' || x, 'zhang', 99 FROM n;
 INSERT INTO ZL_User (UserID, UserName, UserPwd, GroupID, State) VALUES
@@ -31,12 +32,15 @@ INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Inputer, Status, 
 
     private readonly Process site;
     private readonly string db = Path.Combine(Path.GetTempPath(), "space-test-" + Guid.NewGuid().ToString("N") + ".db");
+    private readonly string template;
 
     public SiteFixture()
     {
         string root = AppDomain.CurrentDomain.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "start")))
             root = Path.GetDirectoryName(root.TrimEnd('/'));
+        template = Path.Combine(root, "src", "Template", "Content", "PageCode-test.html");
+        File.WriteAllText(template, "<div>{#PageCode}{$Content/}{/#PageCode}</div><p>{ZL.Page /}</p>");
         Environment.SetEnvironmentVariable("SPACE_DB", db);
         Environment.SetEnvironmentVariable("PORT", "18080");
         site = Process.Start(new ProcessStartInfo(Path.Combine(root, "start")) { UseShellExecute = false });
@@ -66,5 +70,6 @@ INSERT INTO ZL_CommonModel (GeneralID, NodeID, ModelID, Title, Inputer, Status, 
         Process.Start("kill", site.Id.ToString()).WaitForExit();
         site.WaitForExit();
         File.Delete(db);
+        File.Delete(template);
     }
 }

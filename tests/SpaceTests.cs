@@ -53,11 +53,15 @@ public partial class SpaceTests : IClassFixture<SiteFixture>
     [Fact]
     public void ContentIsSplitIntoPagesWithPagerKeepingQuery()
     {
-        string html = site.Get("Space/Content.aspx?id=1&ItemID=1&p=2");
-        Assert.Contains("<h1>长文</h1>", html);
-        Assert.Contains("甲甲甲</p><p>乙乙乙</p>", html);
-        Assert.Contains("<a href=\"/Space/Content.aspx?id=1&ItemID=1&p=1\">1</a><b>[2]</b>", html);
-        Assert.DoesNotContain("{ZL.Page", html);
+        foreach (string p in new[] { "2", "9" })
+        {
+            string html = site.Get("Space/Content.aspx?id=1&ItemID=1&p=" + p);
+            Assert.Contains("<h1>长文</h1>", html);
+            Assert.Contains("甲甲甲</p><p>乙乙乙</p>", html);
+            Assert.Contains("<a href=\"/Space/Content.aspx?id=1&ItemID=1&p=1\">1</a><b>[2]</b>", html);
+            Assert.DoesNotContain("{ZL.Page", html);
+        }
+        Assert.Contains("<div>二</div><p><a href=\"/Space/Content.aspx?id=1&ItemID=6&p=1\">1</a><b>[2]</b></p>", site.Get("Space/Content.aspx?id=1&ItemID=6&p=9"));
     }
 
     [Theory]

@@ -147,8 +147,9 @@ public partial class Space_Content : System.Web.UI.Page
                             }
                             if (PageContents.Count > 0)
                             {
-                                strContent = strContent.Replace(oldFix, PageContents[newCurrentPage - 1]);
-                                strContent = strContent.Replace(pagePrefix, bll.GetPage(pagevalue, ItemID, newCurrentPage, PageContents.Count, PageContents.Count));
+                                int showPage = Math.Min(newCurrentPage, PageContents.Count);//页码大于页数时显示最后一页
+                                strContent = strContent.Replace(oldFix, PageContents[showPage - 1]);
+                                strContent = strContent.Replace(pagePrefix, bll.GetPage(pagevalue, ItemID, showPage, PageContents.Count, PageContents.Count));
                             }
                             else
                             {
@@ -219,8 +220,9 @@ public partial class Space_Content : System.Web.UI.Page
                             }
                             if (PageContents.Count > 0)
                             {
-                                strContent = strContent.Replace(oldFix, PageContents[newCurrentPage - 1]);
-                                strContent = strContent.Replace(pagePrefix, bll.GetPage(pagevalue, ItemID, newCurrentPage, PageContents.Count, len));
+                                int showPage = Math.Min(newCurrentPage, PageContents.Count);//页码大于页数时显示最后一页
+                                strContent = strContent.Replace(oldFix, PageContents[showPage - 1]);
+                                strContent = strContent.Replace(pagePrefix, bll.GetPage(pagevalue, ItemID, showPage, PageContents.Count, len));
                             }
                             else
                             {
