@@ -91,9 +91,13 @@ public partial class SpaceTests
         Assert.Contains("<a href=?num=2&ClassId=0&Currentpage=3>下一页</a>", html);
         Assert.Contains("<a href=\"SpaceManage.aspx?ClassId=2\">产品</a>", html);
         Assert.DoesNotContain("图片", html);
+        html = browser.Open(Manage + "?ClassId=0&num=2&CurrentPage=9");
+        Assert.Equal("31", Rows(html));
+        Assert.Contains("<span id=\"Nowpage\">3</span>/<span id=\"PageSize\">3</span>", html);
 
         html = browser.Open(Manage + "?ClassId=1");
         Assert.Equal("32,31", Rows(html));
+        Assert.Contains("<a href=?num=10&ClassId=1&Currentpage=0>首页</a>", html);
         Assert.Contains("<a href=\"http://127.0.0.1:8080/html/31.html\" target=\"_blank\">王一</a></td><td>已审核</td><td><font color=green>√</font>", html);
         Assert.Contains("<a href=\"/Content.aspx?ItemID=32\" target=\"_blank\">王二</a>", html);
         Assert.Single(Regex.Matches(html, ">删除</a>").Cast<Match>());

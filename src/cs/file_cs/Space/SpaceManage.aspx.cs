@@ -47,7 +47,7 @@ public partial class Space_SpaceManage : System.Web.UI.Page
 
         catch
         {
-            HiddenField1.Value = "0";
+            HiddenField1.Value = shopid.ToString();
             num = 10;
         }
         System.Data.DataTable dt = bll.ContentListUser(1, buser.GetLogin().UserName, shopid);
@@ -255,6 +255,10 @@ public partial class Space_SpaceManage : System.Web.UI.Page
         TestPage.DataSource = Cll.DefaultView;
         TestPage.AllowPaging = true;
         TestPage.PageSize = num;//每页显示
+        if (CurrentPage > TestPage.PageCount)//当前页大于页数时显示最后一页
+        {
+            CurrentPage = TestPage.PageCount;
+        }
         TestPage.CurrentPageIndex = CurrentPage - 1;
 
         this.Egv.DataSource = TestPage;
