@@ -86,14 +86,14 @@ public partial class SpaceTests
         Assert.Equal("33,32", Rows(html));
         Assert.Contains("<td>退档</td><td><font color=red>×</font></td>", html);
         Assert.Contains("共 <span id=\"Allnum\">5</span>", html);
-        Assert.Contains("<span id=\"Nowpage\">2</span>/<span id=\"PageSize\">3</span>", html);
+        Assert.Contains("<span id=\"Nowpage\">2</span>/<span id=\"PageCount\">3</span>", html);
         Assert.Contains("<a href=?num=2&ClassId=0&Currentpage=1>上一页</a>", html);
         Assert.Contains("<a href=?num=2&ClassId=0&Currentpage=3>下一页</a>", html);
         Assert.Contains("<a href=\"SpaceManage.aspx?ClassId=2\">产品</a>", html);
         Assert.DoesNotContain("图片", html);
         html = browser.Open(Manage + "?ClassId=0&num=2&CurrentPage=9");
         Assert.Equal("31", Rows(html));
-        Assert.Contains("<span id=\"Nowpage\">3</span>/<span id=\"PageSize\">3</span>", html);
+        Assert.Contains("<span id=\"Nowpage\">3</span>/<span id=\"PageCount\">3</span>", html);
 
         html = browser.Open(Manage + "?ClassId=1");
         Assert.Equal("32,31", Rows(html));
@@ -110,7 +110,7 @@ public partial class SpaceTests
         browser.Open(Manage);
         Assert.Equal("35,34,33,32,31", Rows(browser.Page));
         Assert.Equal("35,34", Rows(browser.PostBack(Manage, "__EVENTTARGET=txtPage", "txtPage=2")));
-        Assert.Contains("<span id=\"PageSize\">3</span>", browser.Page);
+        Assert.Contains("<span id=\"PageCount\">3</span>", browser.Page);
         Assert.Equal("31", Rows(browser.PostBack(Manage, "__EVENTTARGET=DropDownList2", "DropDownList2=3")));
         Assert.Contains("<option selected=\"selected\" value=\"3\">3</option>", browser.Page);
     }

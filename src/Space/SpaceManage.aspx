@@ -29,9 +29,9 @@
 </p>
 <p>
   共 <asp:Label ID="Allnum" runat="server" /> 条
-  <asp:Label ID="Toppage" runat="server" /> <asp:Label ID="Nextpage" runat="server" />
+  <asp:Label ID="Toppage" runat="server" /> <asp:Label ID="Uppage" runat="server" />
   <asp:Label ID="Downpage" runat="server" /> <asp:Label ID="Endpage" runat="server" />
-  第 <asp:Label ID="Nowpage" runat="server" />/<asp:Label ID="PageSize" runat="server" /> 页
+  第 <asp:Label ID="Nowpage" runat="server" />/<asp:Label ID="PageCount" runat="server" /> 页
   每页 <asp:TextBox ID="txtPage" runat="server" Columns="3" AutoPostBack="true" OnTextChanged="txtPage_TextChanged" /> 条
   转到 <asp:DropDownList ID="DropDownList2" runat="server" AutoPostBack="true" OnSelectedIndexChanged="DropDownList2_SelectedIndexChanged" /> 页
 </p>

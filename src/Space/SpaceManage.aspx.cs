@@ -226,10 +226,10 @@ public partial class Space_SpaceManage : System.Web.UI.Page
     /// <summary>
     /// 分页函数
     /// </summary>
-    /// <param name="Cll">数据集</param>
+    /// <param name="dt">数据集</param>
     /// <param name="num">每页显示的记录数</param>
     /// <param name="type">1时根据DropDownList2的Form中的页码显示，否则根据CurrentPage</param>
-    public void Page_list(System.Data.DataTable Cll, int num, int type)
+    public void Page_list(System.Data.DataTable dt, int num, int type)
     {
 
         int CurrentPage;
@@ -252,7 +252,7 @@ public partial class Space_SpaceManage : System.Web.UI.Page
         }
         //实例化Pagedataset控件，进行分页
         System.Web.UI.WebControls.PagedDataSource TestPage = new System.Web.UI.WebControls.PagedDataSource();
-        TestPage.DataSource = Cll.DefaultView;
+        TestPage.DataSource = dt.DefaultView;
         TestPage.AllowPaging = true;
         TestPage.PageSize = num;//每页显示
         if (CurrentPage > TestPage.PageCount)//当前页大于页数时显示最后一页
@@ -263,36 +263,36 @@ public partial class Space_SpaceManage : System.Web.UI.Page
 
         this.Egv.DataSource = TestPage;
         this.Egv.DataBind();
-        Allnum.Text = Cll.DefaultView.Count.ToString();
+        Allnum.Text = dt.DefaultView.Count.ToString();
 
-        int a = TestPage.PageCount;//页数
+        int pages = TestPage.PageCount;//页数
         int b = TestPage.CurrentPageIndex;//当前页索引
         int Nowpageup = CurrentPage - 1;
         int Nowpagedown = CurrentPage + 1;
-        int Endpages = a;
-        if (a <= CurrentPage)//防止页数小于当前页时出错
+        int Endpages = pages;
+        if (pages <= CurrentPage)//防止页数小于当前页时出错
         {
-            Nowpagedown = a;
+            Nowpagedown = pages;
             Downpage.Enabled = false;
         }
         else Downpage.Enabled = true;
         if (Nowpageup <= 0)
         {
             Nowpageup = 0;
-            Nextpage.Enabled = false;
+            Uppage.Enabled = false;
         }
-        else Nextpage.Enabled = true;
+        else Uppage.Enabled = true;
         //设置首页前一页，下一页，尾页的参数
         Toppage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value.ToString() + "&Currentpage=0>首页</a>";
-        Nextpage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value.ToString() + "&Currentpage=" + Nowpageup + ">上一页</a>";
+        Uppage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value.ToString() + "&Currentpage=" + Nowpageup + ">上一页</a>";
         Downpage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value.ToString() + "&Currentpage=" + Nowpagedown + ">下一页</a>";
         Endpage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value.ToString() + "&Currentpage=" + Endpages + ">尾页</a>";
         Nowpage.Text = CurrentPage.ToString();
-        PageSize.Text = a.ToString();
+        PageCount.Text = pages.ToString();
         this.txtPage.Text = TestPage.PageSize.ToString();
         DropDownList2.Items.Clear();
         //设置下拉菜单
-        for (int i = 1; i <= a; i++)
+        for (int i = 1; i <= pages; i++)
         {
             DropDownList2.Items.Add(i.ToString());
         }
@@ -329,9 +329,9 @@ public partial class Space_SpaceManage : System.Web.UI.Page
                 {
                     if (chk.Checked)//如果为选中状态
                     {
-                        int _nodeid = Convert.ToInt32(Egv.DataKeys[i].Value);
+                        int generalid = Convert.ToInt32(Egv.DataKeys[i].Value);
 
-                        bll.UpdateOrderClass(_nodeid, shopid);
+                        bll.UpdateOrderClass(generalid, shopid);
 
                     }
                 }

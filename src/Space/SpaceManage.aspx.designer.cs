@@ -16,9 +16,9 @@ public partial class Space_SpaceManage
     protected DropDownList DropDownList2;
     protected Label Allnum;
     protected Label Toppage;
-    protected Label Nextpage;
+    protected Label Uppage;
     protected Label Downpage;
     protected Label Endpage;
     protected Label Nowpage;
-    protected Label PageSize;
+    protected Label PageCount;
 }
