@@ -115,7 +115,6 @@ public partial class Space_Content : System.Web.UI.Page
                         }
                         else //前后翻页代码存在将内容标签转换为真实值并清除{/ZL.Page/}
                         {
-                            string PageScript = "Content.aspx?ItemID=" + ItemID.ToString();
                             //返回值如:"{ZL.Pag listvar="2,3,4,5,6,7,8,9,10" /}"
                             string parme = pagePrefix.Replace("{ZL.Page ", "").Replace("/}", "").Replace(" ", ",");
                             string pagevalue = "";
@@ -186,7 +185,6 @@ public partial class Space_Content : System.Web.UI.Page
                         }
                         else //前后翻页代码存在将内容标签转换为真实值并清除{/ZL.Page/}
                         {
-                            string PageScript = "Content.aspx?ItemID=" + ItemID.ToString();
                             //返回值如:"{ZL.Pag listvar="2,3,4,5,6,7,8,9,10" /}"
                             string parme = pagePrefix.Replace("{ZL.Page ", "").Replace("/}", "").Replace(" ", ",");
                             string pagevalue = "";

@@ -113,8 +113,7 @@ public partial class Space_SpaceManage : System.Web.UI.Page
         int id = EvreTix.Common.DataConverter.CLng(infoid);
         EvreTix.Model.M_CommonData mct = bll.GetCommonData(id);
 
-        int iscreate = DataConverter.CLng(mct.IsCreate);
-        if (iscreate == 1)
+        if (mct.IsCreate == 1)
         {
             return EvreTix.Components.SiteConfig.SiteInfo.SiteUrl + mct.HtmlLink;
         }
@@ -233,19 +232,17 @@ public partial class Space_SpaceManage : System.Web.UI.Page
     {
 
         int CurrentPage;
-        int Tyjj = 0;
         if (Request.Form["DropDownList2"] != null && type == 1)
         {
-            Tyjj = System.Convert.ToInt32(Request.Form["DropDownList2"]);
+            CurrentPage = System.Convert.ToInt32(Request.Form["DropDownList2"]);
         }
 
         else
         {
-            Tyjj = System.Convert.ToInt32(Request.QueryString["CurrentPage"]);
+            CurrentPage = System.Convert.ToInt32(Request.QueryString["CurrentPage"]);
 
         }
 
-        CurrentPage = Tyjj;
         if (CurrentPage <= 0)
         {
             CurrentPage = 1;
@@ -266,10 +263,8 @@ public partial class Space_SpaceManage : System.Web.UI.Page
         Allnum.Text = dt.DefaultView.Count.ToString();
 
         int pages = TestPage.PageCount;//页数
-        int b = TestPage.CurrentPageIndex;//当前页索引
         int Nowpageup = CurrentPage - 1;
         int Nowpagedown = CurrentPage + 1;
-        int Endpages = pages;
         if (pages <= CurrentPage)//防止页数小于当前页时出错
         {
             Nowpagedown = pages;
@@ -283,10 +278,10 @@ public partial class Space_SpaceManage : System.Web.UI.Page
         }
         else Uppage.Enabled = true;
         //设置首页前一页，下一页，尾页的参数
-        Toppage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value.ToString() + "&Currentpage=0>首页</a>";
-        Uppage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value.ToString() + "&Currentpage=" + Nowpageup + ">上一页</a>";
-        Downpage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value.ToString() + "&Currentpage=" + Nowpagedown + ">下一页</a>";
-        Endpage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value.ToString() + "&Currentpage=" + Endpages + ">尾页</a>";
+        Toppage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value + "&Currentpage=0>首页</a>";
+        Uppage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value + "&Currentpage=" + Nowpageup + ">上一页</a>";
+        Downpage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value + "&Currentpage=" + Nowpagedown + ">下一页</a>";
+        Endpage.Text = "<a href=?num=" + num + "&ClassId=" + this.HiddenField1.Value + "&Currentpage=" + pages + ">尾页</a>";
         Nowpage.Text = CurrentPage.ToString();
         PageCount.Text = pages.ToString();
         this.txtPage.Text = TestPage.PageSize.ToString();
@@ -318,10 +313,10 @@ public partial class Space_SpaceManage : System.Web.UI.Page
     protected void Button1_Click(object sender, EventArgs e)
     {
 
-        if (!this.DropDownList1.SelectedValue.ToString().Equals("") && this.DropDownList1.SelectedValue != null)
+        if (!this.DropDownList1.SelectedValue.Equals("") && this.DropDownList1.SelectedValue != null)
         {
 
-            int shopid = int.Parse(this.DropDownList1.SelectedValue.ToString());
+            int shopid = int.Parse(this.DropDownList1.SelectedValue);
 
             for (int i = 0; i <= Egv.Rows.Count - 1; i++)
             {
