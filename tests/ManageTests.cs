@@ -76,6 +76,9 @@ public partial class SpaceTests
         browser.Login("wang");
         Assert.Equal("/Space/SpaceManage.aspx", browser.Location);
         Assert.Contains("<a id=\"a1\" href=\"../../Space/Default.aspx?id=3\">", browser.Open(Manage));
+        browser.Open("User/login.aspx");
+        browser.PostBack("User/login.aspx", "TxtUserName=zhao", "TxtPassword=123456", "BtnLogin=登录");
+        Assert.Equal("/Space/SpaceManage.aspx", browser.Location);
     }
 
     [Fact]
